@@ -156,7 +156,6 @@ namespace UnityEngine
 
     public enum HorizontalWrapMode
     {
-        Wrap,
         Overflow,
     }
 
