@@ -33,8 +33,8 @@ public partial class NutUGUIDebug : MonoBehaviour
     /// </summary>
     public static void InitReadText()
     {
-        path = "C:\\Users\\devuser\\Desktop\\GA\\lan.txt";
         path2 = Application.persistentDataPath + "/lan.txt";
+        path = path2;
         if (File.Exists(path))
         {
             var array = File.ReadAllLines(path);
@@ -274,10 +274,10 @@ public partial class NutUGUIDebug : MonoBehaviour
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {
-            _ = www.texture;
+            var texture = www.texture;
             // An empty error means the load succeeded. SetNativeSize then sizes the RawImage to
             // the texture's pixel dimensions.
-            theGameOBJ.GetComponent<RawImage>().texture = www.texture;
+            theGameOBJ.GetComponent<RawImage>().texture = texture;
             theGameOBJ.GetComponent<RawImage>().SetNativeSize();
         }
     }

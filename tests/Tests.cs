@@ -12,7 +12,7 @@ using Xunit;
 
 public class Tests
 {
-    private const string LanFile = "C:\\Users\\devuser\\Desktop\\GA\\lan.txt";
+    private static string LanFile => Application.persistentDataPath + "/lan.txt";
 
     private readonly StringWriter log = new StringWriter();
 
@@ -21,7 +21,7 @@ public class Tests
     public Tests()
     {
         Console.SetOut(log);
-        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+        Directory.SetCurrentDirectory(Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName);
         UnityEngine.Object.all.Clear();
         SceneManager.active = new Scene { name = "Main", buildIndex = 1 };
     }
