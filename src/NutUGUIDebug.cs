@@ -153,37 +153,37 @@ public partial class NutUGUIDebug : MonoBehaviour
     public static void ShowAllName()
     {
         Debug.Log("NutDebug_showAll====>");
-         string text = "";
-         var font = Resources.GetBuiltinResource<Font>("Arial.ttf");
-         // The array is taken before the loop, so the label objects created below are not labelled
-         // themselves.
-         UnityEngine.Object[] array = Resources.FindObjectsOfTypeAll(typeof(GameObject));
-         foreach (GameObject gameObject in array as GameObject[])
-         {
-             // Only UI objects (those with a RectTransform) get a label.
-             if (gameObject.GetComponent<RectTransform>() == null)
-             {
-                 continue;
-             }
-             // FindObjectsOfTypeAll also returns prefabs and assets, and those have no scene name.
-             // This check keeps only objects that live in a scene.
-             if (gameObject.scene.name != null)
-             {
-                 GameObject gameObject2 = new GameObject("new=" + gameObject.name);
-                 gameObject2.transform.parent = gameObject.transform;
-                 // The random vertical offset of -30 to +30 spreads the labels so siblings' labels
-                 // overlap less.
-                 gameObject2.transform.localPosition = new Vector3(0f, -30f + Random.value * 60f, 0f);
-                 gameObject2.AddComponent<Text>().text = "====>" + gameObject.name;
-                 gameObject2.GetComponent<Text>().color = new Color(1f, 0f, 1f);
-                 gameObject2.GetComponent<Text>().fontSize = 12;
-                 gameObject2.GetComponent<Text>().horizontalOverflow = HorizontalWrapMode.Overflow;
-                 gameObject2.GetComponent<Text>().font = font;
-                 text += "|" + gameObject.transform.name;
-             }
-         }
+        string text = "";
+        var font = Resources.GetBuiltinResource<Font>("Arial.ttf");
+        // The array is taken before the loop, so the label objects created below are not labelled
+        // themselves.
+        UnityEngine.Object[] array = Resources.FindObjectsOfTypeAll(typeof(GameObject));
+        foreach (GameObject gameObject in array as GameObject[])
+        {
+            // Only UI objects (those with a RectTransform) get a label.
+            if (gameObject.GetComponent<RectTransform>() == null)
+            {
+                continue;
+            }
+            // FindObjectsOfTypeAll also returns prefabs and assets, and those have no scene name.
+            // This check keeps only objects that live in a scene.
+            if (gameObject.scene.name != null)
+            {
+                GameObject gameObject2 = new GameObject("new=" + gameObject.name);
+                gameObject2.transform.parent = gameObject.transform;
+                // The random vertical offset of -30 to +30 spreads the labels so siblings' labels
+                // overlap less.
+                gameObject2.transform.localPosition = new Vector3(0f, -30f + Random.value * 60f, 0f);
+                gameObject2.AddComponent<Text>().text = "====>" + gameObject.name;
+                gameObject2.GetComponent<Text>().color = new Color(1f, 0f, 1f);
+                gameObject2.GetComponent<Text>().fontSize = 12;
+                gameObject2.GetComponent<Text>().horizontalOverflow = HorizontalWrapMode.Overflow;
+                gameObject2.GetComponent<Text>().font = font;
+                text += "|" + gameObject.transform.name;
+            }
+        }
 
-         Debug.Log("====>" + text);
+        Debug.Log("====>" + text);
     }
 
     public static void ShowAllPath()
