@@ -157,8 +157,7 @@ public partial class NutUGUIDebug : MonoBehaviour
         var font = Resources.GetBuiltinResource<Font>("Arial.ttf");
         // The array is taken before the loop, so the label objects created below are not labelled
         // themselves.
-        UnityEngine.Object[] array = Resources.FindObjectsOfTypeAll(typeof(GameObject));
-        foreach (GameObject gameObject in array as GameObject[])
+        foreach (GameObject gameObject in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
         {
             // Only UI objects (those with a RectTransform) get a label.
             if (gameObject.GetComponent<RectTransform>() == null)
@@ -189,8 +188,7 @@ public partial class NutUGUIDebug : MonoBehaviour
     public static void ShowAllPath()
     {
         int num = 0;
-        UnityEngine.Object[] array = Resources.FindObjectsOfTypeAll(typeof(GameObject));
-        foreach (GameObject Obj in array as GameObject[])
+        foreach (GameObject Obj in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
         {
             Debug.Log(num + "NutDebug_ShowAllPath====>" + GetObjPath(Obj));
             num++;
@@ -222,7 +220,7 @@ public partial class NutUGUIDebug : MonoBehaviour
             return;
         }
 
-        var components = Obj.gameObject.GetComponents<Component>();
+        var components = Obj.GetComponents<Component>();
         string text = "====>NutDebug_GetObjScript:\n";
         for (int i = 0; i < components.Length; i++)
         {

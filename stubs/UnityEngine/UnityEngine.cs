@@ -38,8 +38,6 @@ namespace UnityEngine
             AddComponent<Transform>();
         }
 
-        public GameObject gameObject => this;
-
         public Transform transform => (Transform)components[0];
 
         // A RectTransform, Text or RawImage makes the Transform a RectTransform.
@@ -199,13 +197,7 @@ namespace UnityEngine
     {
         public static T GetBuiltinResource<T>(string path) where T : Object, new() => new T { name = path };
 
-        public static Object[] FindObjectsOfTypeAll(Type type)
-        {
-            var found = Object.all.Where(type.IsInstanceOfType).ToArray();
-            var array = (Object[])Array.CreateInstance(type, found.Length);
-            found.CopyTo(array, 0);
-            return array;
-        }
+        public static Object[] FindObjectsOfTypeAll(Type type) => Object.all.Where(type.IsInstanceOfType).ToArray();
     }
 
     // Loads jar:file://ARCHIVE!/ENTRY: that entry of the zip archive, decoded as an image.
