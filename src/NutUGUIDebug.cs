@@ -100,7 +100,7 @@ public partial class NutUGUIDebug : MonoBehaviour
 
     public static string GetObjPath(GameObject Obj)
     {
-        string text = GetPath_temp(Obj, Obj.name);
+        string text = GetPath(Obj, Obj.name);
         Debug.Log("====>NutDebug_GetObjPath:" + text);
         return text;
     }
@@ -109,13 +109,13 @@ public partial class NutUGUIDebug : MonoBehaviour
     /// Recurses up to the root and prepends each parent's name. For example, Btn under Panel under
     /// Canvas yields "Canvas/Panel/Btn".
     /// </summary>
-    private static string GetPath_temp(GameObject Obj, string returnPath)
+    private static string GetPath(GameObject Obj, string returnPath)
     {
         Transform parent = Obj.transform.parent;
         if (parent != null)
         {
             returnPath = parent.name + "/" + returnPath;
-            returnPath = GetPath_temp(parent.gameObject, returnPath);
+            returnPath = GetPath(parent.gameObject, returnPath);
         }
 
         return returnPath;
@@ -125,7 +125,7 @@ public partial class NutUGUIDebug : MonoBehaviour
     /// This must run every frame so that deltaTime drains the timer. After any key fires, all keys
     /// are blocked for 10 seconds. Several keys held in the same frame all fire.
     /// </summary>
-    public static void Keydown(gm_keydown_Action temp)
+    public static void Keydown(gm_keydown_Action action)
     {
         theConTime -= Time.deltaTime;
         if (theConTime < 0f)
@@ -168,16 +168,16 @@ public partial class NutUGUIDebug : MonoBehaviour
             // This check keeps only objects that live in a scene.
             if (gameObject.scene.name != null)
             {
-                GameObject gameObject2 = new GameObject("new=" + gameObject.name);
-                gameObject2.transform.parent = gameObject.transform;
+                GameObject label = new GameObject("new=" + gameObject.name);
+                label.transform.parent = gameObject.transform;
                 // The random vertical offset of -30 to +30 spreads the labels so siblings' labels
                 // overlap less.
-                gameObject2.transform.localPosition = new Vector3(0f, -30f + Random.value * 60f, 0f);
-                gameObject2.AddComponent<Text>().text = "====>" + gameObject.name;
-                gameObject2.GetComponent<Text>().color = new Color(1f, 0f, 1f);
-                gameObject2.GetComponent<Text>().fontSize = 12;
-                gameObject2.GetComponent<Text>().horizontalOverflow = HorizontalWrapMode.Overflow;
-                gameObject2.GetComponent<Text>().font = font;
+                label.transform.localPosition = new Vector3(0f, -30f + Random.value * 60f, 0f);
+                label.AddComponent<Text>().text = "====>" + gameObject.name;
+                label.GetComponent<Text>().color = new Color(1f, 0f, 1f);
+                label.GetComponent<Text>().fontSize = 12;
+                label.GetComponent<Text>().horizontalOverflow = HorizontalWrapMode.Overflow;
+                label.GetComponent<Text>().font = font;
                 text += "|" + gameObject.transform.name;
             }
         }
